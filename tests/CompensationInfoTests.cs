@@ -46,11 +46,6 @@ namespace VelbeFen.Tests
             return source;
         }
 
-        private static void AssertMatrix(float[,] expected, CompensationInfo info)
-        {
-            Assert.Equal(expected, info.CompensationMatrix);
-        }
-
         [Fact]
         public void LookUps_GoByNameIgnoringCase_AndUnknownNamesGiveZero()
         {
@@ -97,19 +92,19 @@ namespace VelbeFen.Tests
 
             CompensationInfo target = MakeTarget();
             Assert.True(Saved.Moves(target, () => target.CopyMatrix_Exist(MakeSource())));
-            AssertMatrix(new float[,] { { 1f, 0.2f, 0f }, { 0.3f, 1f, 0f }, { 0f, 0f, 1f } }, target);
+            Assert.Equal(new float[,] { { 1f, 0.2f, 0f }, { 0.3f, 1f, 0f }, { 0f, 0f, 1f } }, target.CompensationMatrix);
             Assert.Equal(new[] { 40f, 50f, 3f }, target.ArrayBackGroundValue);
             Assert.Equal(new[] { 0.4f, 0.5f, 0.3f }, target.ArrayAutoFluoRadio);
             Assert.Equal(new[] { 10, 20, 30 }, target.ArrayGain);
 
             target = MakeTarget();
             target.CopyMatrix_Exist(MakeSource(), false);
-            AssertMatrix(new float[,] { { 1f, 0.2f, 0.5f }, { 0.3f, 1f, 0.6f }, { 0.4f, 0.7f, 1f } }, target);
+            Assert.Equal(new float[,] { { 1f, 0.2f, 0.5f }, { 0.3f, 1f, 0.6f }, { 0.4f, 0.7f, 1f } }, target.CompensationMatrix);
             Assert.Equal(new[] { 40f, 50f, 3f }, target.ArrayBackGroundValue);
 
             target = MakeTarget();
             target.CopyMatrix_Exist(MakeSource(), true);
-            AssertMatrix(new float[,] { { 1f, 0.2f, 0f }, { 0.3f, 1f, 0f }, { 0f, 0f, 1f } }, target);
+            Assert.Equal(new float[,] { { 1f, 0.2f, 0f }, { 0.3f, 1f, 0f }, { 0f, 0f, 1f } }, target.CompensationMatrix);
             Assert.Equal(new[] { 40f, 50f, 0f }, target.ArrayBackGroundValue);
             Assert.Equal(new[] { 0.4f, 0.5f, 0f }, target.ArrayAutoFluoRadio);
             Assert.Equal(new[] { 10, 20, 30 }, target.ArrayGain);
@@ -120,17 +115,17 @@ namespace VelbeFen.Tests
         {
             CompensationInfo target = MakeTarget();
             Assert.True(Saved.Moves(target, () => target.Copy_Exist(MakeSource())));
-            AssertMatrix(new float[,] { { 1f, 0.2f, 0f }, { 0.3f, 1f, 0f }, { 0f, 0f, 1f } }, target);
+            Assert.Equal(new float[,] { { 1f, 0.2f, 0f }, { 0.3f, 1f, 0f }, { 0f, 0f, 1f } }, target.CompensationMatrix);
             Assert.Equal(new[] { 400, 500, 30 }, target.ArrayGain);
 
             target = MakeTarget();
             target.Copy_Exist(MakeSource(), false);
-            AssertMatrix(new float[,] { { 1f, 0.2f, 0.5f }, { 0.3f, 1f, 0.6f }, { 0.4f, 0.7f, 1f } }, target);
+            Assert.Equal(new float[,] { { 1f, 0.2f, 0.5f }, { 0.3f, 1f, 0.6f }, { 0.4f, 0.7f, 1f } }, target.CompensationMatrix);
             Assert.Equal(new[] { 400, 500, 30 }, target.ArrayGain);
 
             target = MakeTarget();
             target.Copy_Exist(MakeSource(), true);
-            AssertMatrix(new float[,] { { 1f, 0.2f, 0f }, { 0.3f, 1f, 0f }, { 0f, 0f, 1f } }, target);
+            Assert.Equal(new float[,] { { 1f, 0.2f, 0f }, { 0.3f, 1f, 0f }, { 0f, 0f, 1f } }, target.CompensationMatrix);
             Assert.Equal(new[] { 40f, 50f, 0f }, target.ArrayBackGroundValue);
             Assert.Equal(new[] { 400, 500, 30 }, target.ArrayGain);
         }
@@ -173,7 +168,7 @@ namespace VelbeFen.Tests
             info.ArrayGain[1] = 800;
 
             info.SetGainAndUpdateCompensation("PE", 400);
-            AssertMatrix(new float[,] { { 1f, 1.8f, 0.5f }, { 0.45f, 1f, 0.3f }, { 0.4f, 1.4f, 1f } }, info);
+            Assert.Equal(new float[,] { { 1f, 1.8f, 0.5f }, { 0.45f, 1f, 0.3f }, { 0.4f, 1.4f, 1f } }, info.CompensationMatrix);
             Assert.Equal(400, info.FindGain("PE"));
 
             info.SetGainAndUpdateCompensation("PE", 0);
