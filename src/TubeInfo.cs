@@ -185,8 +185,9 @@ namespace VelbeFen
                 }
 
                 // Exactly two operator tokens are required, so a name part that is itself a lone
-                // "+", "-", "*" or "/" makes this formula fail.
-                if (list.Count == 2)
+                // "+", "-", "*" or "/" makes this formula fail, and the second must be followed by
+                // the constant.
+                if (list.Count == 2 && list[1] < nCount - 1)
                 {
                     int nIndexFirstOperator = list[0];
                     int nIndexSecondOperator = list[1];
@@ -414,8 +415,9 @@ namespace VelbeFen
 	        }
 	        set
 	        {
+	            List<CustomSignalInfo> listSource = new List<CustomSignalInfo>(value);
 	            m_ListCustomSignal.Clear();
-	            foreach (CustomSignalInfo info in value)
+	            foreach (CustomSignalInfo info in listSource)
 	            {
 	                m_ListCustomSignal.Add(new CustomSignalInfo(info));
 	            }
@@ -782,9 +784,11 @@ namespace VelbeFen
             set
             {
                 // Refills the existing list with copies and marks the timestamp, so references
-                // taken earlier from the getter see the new contents.
+                // taken earlier from the getter see the new contents. The entries are taken
+                // before clearing, so setting back the getter's own list keeps them.
+                List<SignalInfo> listSource = new List<SignalInfo>(value);
                 m_ListSignal.Clear();
-                foreach (SignalInfo info in value)
+                foreach (SignalInfo info in listSource)
                 {
                     m_ListSignal.Add(new SignalInfo(info));
                 }

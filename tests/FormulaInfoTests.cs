@@ -32,6 +32,7 @@ namespace VelbeFen.Tests
         [InlineData("")]
         [InlineData("(FSC SSC) * 2")]
         [InlineData("(FSC + SSC) *")]
+        [InlineData("(FSC H + SSC H) *")]
         [InlineData("(FSC ^ SSC) * 2")]
         [InlineData("(FSC H + SSC H) 2")]
         [InlineData("(FSC + SSC + APC) * 2")]

@@ -90,6 +90,14 @@ namespace VelbeFen.Tests
             Assert.Equal(new DateTime(2020, 1, 2), t.Date);
             t.BeginTime = DateTime.MinValue;
             Assert.Equal(DateTime.MinValue, t.BeginTime);
+
+            // The lists handed out by the getters, edited and set back, keep their entries.
+            t.ListSignal.Add(new SignalInfo());
+            t.ListSignal = t.ListSignal;
+            Assert.Single(t.ListSignal);
+            t.ListCustomSignal.Add(new CustomSignalInfo());
+            t.ListCustomSignal = t.ListCustomSignal;
+            Assert.Single(t.ListCustomSignal);
         }
 
         [Fact]
