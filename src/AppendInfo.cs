@@ -18,7 +18,7 @@ namespace VelbeFen
             // into milliseconds. For example, 12.345 gives 12 s and about 345 ms, with float
             // rounding possible.
             this.DurationTimeSecond = (int)durationTimeS;
-            this.DurationTimeMillisecond = (float)(durationTimeS - this.DurationTimeSecond) * 1000;
+            this.DurationTimeMillisecond = (durationTimeS - this.DurationTimeSecond) * 1000;
         }
 
         public AppendInfo(string appendInfoString)
@@ -31,7 +31,7 @@ namespace VelbeFen
             {
                 DateTime _BeginTime = DateTime.MinValue;
                 // A failed parse leaves BeginTime at DateTime.MinValue instead of throwing.
-                DateTime.TryParse((string)File_Param_String[0], CultureInfo.InvariantCulture, DateTimeStyles.None, out _BeginTime);
+                DateTime.TryParse(File_Param_String[0], CultureInfo.InvariantCulture, DateTimeStyles.None, out _BeginTime);
                 this.BeginTime = _BeginTime;
 
                 try
