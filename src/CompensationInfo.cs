@@ -256,8 +256,7 @@ namespace VelbeFen
                 // expansion. A NaN or infinite entry makes this conversion throw
                 // OverflowException.
                 decimal value = (decimal)m_CompensationMatrix[nChannelRow, nChannelCol];
-                double dRet = (double)value;
-                return dRet;
+                return (double)value;
             }
             // An unknown name gives 0, even for a diagonal pair.
             return 0.0;
@@ -404,8 +403,7 @@ namespace VelbeFen
             {
                 for (int j = 0; j < nChannelCount; j++)
                 {
-                    float value = matrixInfo.m_CompensationMatrix[i, j];
-                    this.m_CompensationMatrix[i, j] = value;
+                    this.m_CompensationMatrix[i, j] = matrixInfo.m_CompensationMatrix[i, j];
                 }
             }
 
@@ -737,7 +735,7 @@ namespace VelbeFen
                 // changing gain from 800 to 400 gives ratio 2, so [i, index] 0.1 becomes 0.2 and
                 // [index, i] 0.3 becomes 0.15. Neither the timestamp nor the cached calculation is
                 // refreshed, and an unknown channel changes nothing.
-                float fRatio = (float)nOldGain / (float)nGain;
+                float fRatio = (float)nOldGain / nGain;
                 for (int i = 0; i < m_ArrayChannelName.GetLength(0); i++)
                 {
                     if (i != index)
