@@ -150,47 +150,47 @@ namespace VelbeFen
 
             // Splitting on spaces with empty entries removed collapses repeated spaces: "(A + B) *
             // 2" becomes " A + B  * 2" and then the five tokens A, +, B, *, 2.
-            var array = strContent.Split(new[] { " " },
+            var arrayToken = strContent.Split(new[] { " " },
                 StringSplitOptions.RemoveEmptyEntries);
 
-            int nCount = array.GetLength(0);
+            int nCount = arrayToken.GetLength(0);
             // Five tokens is the case where each signal name is one word; positions 1 and 3 are
             // taken as operators without a check here, and CheckParasValid rejects them later if
             // they map to NONE.
             if (nCount == 5)
             {
                 //不带 ()
-                MakeSignalWidthValid(ref array[0]);
-                SignalNameA = array[0];
-                OperatorAB = GetOperator(array[1]);
-                MakeSignalWidthValid(ref array[2]);
-                SignalNameB = array[2];
-                OperatorC = GetOperator(array[3]);
-                ConstNumber = array[4];
+                MakeSignalWidthValid(ref arrayToken[0]);
+                SignalNameA = arrayToken[0];
+                OperatorAB = GetOperator(arrayToken[1]);
+                MakeSignalWidthValid(ref arrayToken[2]);
+                SignalNameB = arrayToken[2];
+                OperatorC = GetOperator(arrayToken[3]);
+                ConstNumber = arrayToken[4];
             }
             else if (nCount > 5)
             {
                 //( A ± B ) × Const //6
-                List<int> list = new List<int>();
+                List<int> listOperatorIndex = new List<int>();
                 // More than five tokens means a name contains spaces. Example: "(FSC H + SSC H) *
                 // 2" yields FSC, H, +, SSC, H, *, 2; operators are found at indices 2 and 5, so A
                 // becomes "FSC H", B becomes "SSC H" and the constant "2".
                 for (int i = 0; i < nCount; ++i)
                 {
-                    var type = GetOperator(array[i]);
+                    var type = GetOperator(arrayToken[i]);
                     if (type != OperatorType.NONE)
                     {
-                        list.Add(i);
+                        listOperatorIndex.Add(i);
                     }
                 }
 
                 // Exactly two operator tokens are required, so a name part that is itself a lone
                 // "+", "-", "*" or "/" makes this formula fail, and the second must be followed by
                 // the constant.
-                if (list.Count == 2 && list[1] < nCount - 1)
+                if (listOperatorIndex.Count == 2 && listOperatorIndex[1] < nCount - 1)
                 {
-                    int nIndexFirstOperator = list[0];
-                    int nIndexSecondOperator = list[1];
+                    int nIndexFirstOperator = listOperatorIndex[0];
+                    int nIndexSecondOperator = listOperatorIndex[1];
 
                     string strA = string.Empty;
                     // Name parts before the first operator are rejoined with single spaces, so
@@ -202,7 +202,7 @@ namespace VelbeFen
                             strA += " ";
                         }
 
-                        strA += array[i];
+                        strA += arrayToken[i];
                     }
 
                     MakeSignalWidthValid(ref strA);
@@ -217,17 +217,17 @@ namespace VelbeFen
                             strB += " ";
                         }
 
-                        strB += array[j];
+                        strB += arrayToken[j];
                     }
 
                     MakeSignalWidthValid(ref strB);
                     SignalNameB = strB;
 
-                    OperatorAB = GetOperator(array[nIndexFirstOperator]);
-                    OperatorC = GetOperator(array[nIndexSecondOperator]);
+                    OperatorAB = GetOperator(arrayToken[nIndexFirstOperator]);
+                    OperatorC = GetOperator(arrayToken[nIndexSecondOperator]);
                     // The constant is always the last token; any tokens between the second
                     // operator and the last token are dropped.
-                    ConstNumber = array[nCount - 1];
+                    ConstNumber = arrayToken[nCount - 1];
                 }
                 else
                 {
